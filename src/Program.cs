@@ -10,6 +10,7 @@ using Microsoft.PowerShell.Blazor.Wasm.Services;
 using Blazorise;
 using Blazorise.Icons.FontAwesome;
 using Blazorise.Bootstrap;
+using BlazorWorker.Core;
 
 namespace Microsoft.PowerShell.Blazor.Wasm.Demo
 {
@@ -44,6 +45,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo
             builder.Services.AddScoped<PowerShellRunspaceService>();
             builder.Services.AddScoped<PowerShellFormatterService>();
             builder.Services.AddScoped<PowerShellService>();
+            builder.Services.AddWorkerFactory();
 
             WebAssemblyHost host = builder.Build();
 

@@ -14,6 +14,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
     /// Routed page that hosts an xterm.js terminal and runs each typed line through the PowerShell
     /// service. The typed line is kept here, not read back from the terminal.
     /// </summary>
+    [Route("/")]
     [Route("/Terminal")]
     [Layout(typeof(MainLayout))]
     public class Terminal : ComponentBase
@@ -113,7 +114,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             builder.AddMarkupContent(33, "\r\n\r\n");
 
             builder.OpenComponent<LayoutFooter>(34);
-            builder.AddAttribute(35, "Fixed", "true");
+            builder.AddAttribute(35, "Fixed", true);
             builder.AddAttribute(36, "ChildContent", (RenderFragment)(footer =>
             {
                 footer.OpenComponent<Bar>(37);
