@@ -191,8 +191,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     // assembly matches, the pipeline yields nothing and the list has no data.
                     content.AddAttribute(57, "Script", $@"[System.AppDomain]::CurrentDomain.GetAssemblies() |
                                                  Where-Object FullName -match '^{Quote(AssemblyName)},' |
-                                                 Select-Object -First 1 |
-                                                 Select-Object -Exclude ExportedTypes");
+                                                 Select-Object -First 1");
                     content.AddAttribute(58, "DataProperties", assemblyDataProperties);
                     content.CloseComponent();
 

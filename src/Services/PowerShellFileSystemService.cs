@@ -1,30 +1,17 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Microsoft.PowerShell.Blazor.Wasm.Services
 {
     /// <summary>
     /// Prepares PowerShell's home folder ($PSHOME) in the browser's in-memory file system: the
-    /// settings file and the manifests of the built-in modules, fetched from the app's Modules
-    /// folder.
+    /// settings file and the manifests of the built-in modules, which the app carries as resources
+    /// named "Modules/&lt;module&gt;/&lt;module&gt;.psd1".
     /// </summary>
     public class PowerShellFileSystemService
     {
         public const string HomeDirectory = "/PowerShell/";
-
-        private static readonly string[] ModuleNames =
-        {
-            "Microsoft.PowerShell.Host", "Microsoft.PowerShell.Management", "Microsoft.PowerShell.Security", "Microsoft.PowerShell.Utility",
-        };
-
-        private readonly HttpClient httpClient;
-
-        public PowerShellFileSystemService(HttpClient httpClient)
-        {
-            this.httpClient = httpClient;
-        }
 
         /// <summary>
         /// Must run before PowerShell is first used: assemblies have no location in the browser, so
@@ -37,10 +24,17 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Services
             // Script block logging would write to the system log, which the browser does not have.
             await File.WriteAllTextAsync(Path.Combine(HomeDirectory, "powershell.config.json"),
                 "{\"PowerShellPolicies\":{\"ScriptBlockLogging\":{\"EnableScriptBlockLogging\":false}}}");
-            foreach (string name in ModuleNames)
+            var assembly = typeof(PowerShellFileSystemService).Assembly;
+            foreach (string name in assembly.GetManifestResourceNames())
             {
-                string folder = Directory.CreateDirectory(Path.Combine(HomeDirectory, "Modules", name)).FullName;
-                await File.WriteAllBytesAsync(Path.Combine(folder, name + ".psd1"), await httpClient.GetByteArrayAsync($"Modules/{name}/{name}.psd1"));
+                if (name.StartsWith("Modules/"))
+                {
+                    string file = Path.Combine(HomeDirectory, name);
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    using Stream resource = assembly.GetManifestResourceStream(name);
+                    using FileStream stream = File.Create(file);
+                    await resource.CopyToAsync(stream);
+                }
             }
         }
     }

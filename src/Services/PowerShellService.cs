@@ -18,7 +18,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Services
         /// For an instance made without dependency injection, such as a worker's: it shares the
         /// runspace that the app has opened.
         /// </summary>
-        public PowerShellService() : this(new PowerShellRunspaceService(new PowerShellHostService(), new PowerShellFileSystemService(null)))
+        public PowerShellService() : this(new PowerShellRunspaceService(new PowerShellHostService(), new PowerShellFileSystemService()))
         {
         }
 

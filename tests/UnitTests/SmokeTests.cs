@@ -8,7 +8,7 @@ public class SmokeTests
     [Fact]
     public async Task Runs()
     {
-        var service = TestServices.CreatePowerShellService();
+        var service = new PowerShellService();
         var result = await service.InvokeScriptAsync<string>("1+1");
         Assert.Equal("2", result.Single());
     }
