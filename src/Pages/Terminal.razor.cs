@@ -202,7 +202,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         // Strips the already typed text from the completion so only the new part
                         // is appended. For example, typing "Get-Ch" with match "Get-ChildItem"
                         // appends "ildItem ". The trailing space is added in every case.
-                        string completion = tabResults.CompletionMatches[0].CompletionText.Replace($"{ _currentLine }", string.Empty) + " ";
+                        string completion = tabResults.CompletionMatches[0].CompletionText.Substring(Math.Min(tabResults.ReplacementLength, tabResults.CompletionMatches[0].CompletionText.Length)) + " ";
                         // Only command and parameter-name results are applied. Other result types,
                         // such as paths, are matched but ignored.
                         switch(tabResults.CompletionMatches[0].ResultType)
