@@ -35,7 +35,7 @@ namespace BlazorWorker.Core
         Task<IWorker> CreateAsync();
     }
 
-    public class Worker : IWorker
+    internal class Worker : IWorker
     {
         public ICollection<IAsyncDisposable> Services { get; } = new List<IAsyncDisposable>();
 
@@ -48,7 +48,7 @@ namespace BlazorWorker.Core
         }
     }
 
-    public class WorkerFactory : IWorkerFactory
+    internal class WorkerFactory : IWorkerFactory
     {
         public Task<IWorker> CreateAsync() => Task.FromResult<IWorker>(new Worker());
     }
@@ -69,7 +69,7 @@ namespace BlazorWorker.WorkerBackgroundService
         Task<TResult> RunAsync<TResult>(Expression<Func<T, Task<TResult>>> function);
     }
 
-    public class WorkerBackgroundService<T> : IWorkerBackgroundService<T> where T : class
+    internal class WorkerBackgroundService<T> : IWorkerBackgroundService<T> where T : class
     {
         private readonly Core.IWorker worker;
         private T instance;
