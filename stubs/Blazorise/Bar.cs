@@ -48,7 +48,7 @@ namespace Blazorise
             AddCascadingContent(builder, this, ChildContent);
         }
 
-        public Task Toggle() => SetVisible(!Visible);
+        internal Task Toggle() => SetVisible(!Visible);
 
         private async Task SetVisible(bool visible)
         {
