@@ -225,12 +225,9 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         // format the objects as one string that wraps to fit the window. Only the
                         // first string is written.
                         PSDataCollection<string> results = await PowerShellService.InvokeScriptAsync<PSObject, string>($"{_currentLine} | Out-String -Width {_terminal.NumberOfColumns}", null, null, null, true);
-                        // With no result the prompt is not rewritten, but the buffer is still
+                        // With no result only the new prompt is written, and the buffer is
                         // cleared.
-                        if (results.Count > 0)
-                        {
-                            await _terminal.Write("\n" + results[0] + "\n> ");
-                        }
+                        await _terminal.Write("\n" + (results.Count > 0 ? results[0] : "") + "\n> ");
                         _currentLine.Clear();
                     }
                     else
@@ -257,7 +254,9 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         _currentLine.Clear();
                         await _terminal.Write("^C\n> ");
                     }
-                    else if (!(keyPress.AltKey || keyPress.CtrlKey || keyPress.MetaKey))
+                    // A non-printing key such as ArrowLeft or Escape has a name longer than one
+                    // character and is not typed.
+                    else if (!(keyPress.AltKey || keyPress.CtrlKey || keyPress.MetaKey) && keyPress.Key.Length == 1)
                     {
                         _currentLine.Append(keyPress.Key);
                         await _terminal.Write(keyPress.Key);

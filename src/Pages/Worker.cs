@@ -19,7 +19,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
     /// </summary>
     [LayoutAttribute(typeof(MainLayout))]
     [Route("/Worker")]
-    public class Worker : ComponentBase
+    public class Worker : ComponentBase, IAsyncDisposable
     {
         [Inject]
         private IWorkerFactory workerFactory { get; set; }
@@ -296,6 +296,15 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             await worker.DisposeAsync();
             worker = null;
             backgroundService = null;
+        }
+
+        /// <summary>
+        /// Leaving the page disposes the worker, and with it the service running inside it.
+        /// </summary>
+        public async ValueTask DisposeAsync()
+        {
+            if (worker != null)
+                await worker.DisposeAsync();
         }
 
         private string LogDate()

@@ -42,3 +42,11 @@ test('empty Enter, Tab, Ctrl+C and Backspace edit the line that runs', async () 
     await page.keyboard.press('Enter');
     assert.match(await screenAtPrompt(5), /\n>\n> Get-ChildItem \^C\n> 1\+2\n3\n*>$/);
 });
+
+test('arrow keys and Escape add nothing to the line that runs', async () => {
+    await page.keyboard.type('1+2');
+    await page.keyboard.press('ArrowLeft');
+    await page.keyboard.press('Escape');
+    await page.keyboard.press('Enter');
+    assert.match(await screenAtPrompt(6), /\n> 1\+2\n3\n*>$/);
+});
