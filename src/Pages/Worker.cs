@@ -304,7 +304,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
         public async ValueTask DisposeAsync()
         {
             if (worker != null)
-                await worker.DisposeAsync();
+                await OnDisposeWorker();
         }
 
         private string LogDate()
