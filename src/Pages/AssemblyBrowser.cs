@@ -93,7 +93,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)IconName.Braille);
+                                link.AddAttribute(16, "IconName", IconName.Braille);
                                 link.CloseComponent();
                                 // The whitespace around the label is kept as it is, so the
                                 // rendered markup stays unchanged.
@@ -111,7 +111,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             builder.AddMarkupContent(18, "\r\n\r\n");
 
             builder.OpenComponent<LayoutContent>(19);
-            builder.AddAttribute(20, "Padding", (IFluentSpacing)Padding.Is4.OnX.Is1.OnY);
+            builder.AddAttribute(20, "Padding", Padding.Is4.OnX.Is1.OnY);
             builder.AddAttribute(21, "ChildContent", (RenderFragment)(content =>
             {
                 // Breadcrumbs appear only on the assembly and type views; the root list has none.
@@ -146,7 +146,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         crumbs.OpenComponent<BreadcrumbItem>(38);
                         // The assembly crumb is active only when no type is selected; once a type
                         // crumb is added below, that one becomes active instead.
-                        crumbs.AddAttribute(39, "Active", TypeName is null ? true : false);
+                        crumbs.AddAttribute(39, "Active", TypeName is null);
                         crumbs.AddAttribute(40, "ChildContent", (RenderFragment)(item =>
                         {
                             item.OpenComponent<BreadcrumbLink>(41);

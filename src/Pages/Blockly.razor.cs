@@ -66,7 +66,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)BlocklyIcon);
+                                link.AddAttribute(16, "IconName", BlocklyIcon);
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, "\r\n                    Blockly\r\n                ");
                             }));
@@ -83,21 +83,21 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         buttons.AddAttribute(22, "class", "btn btn-primary");
                         // Run is disabled while the code dialog is open, so the code view and a
                         // run are never active at once.
-                        buttons.AddAttribute(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Run)));
+                        buttons.AddAttribute(23, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Run));
                         buttons.AddAttribute(24, "disabled", ViewCode);
                         buttons.AddContent(25, "Run");
                         buttons.CloseElement();
                         buttons.AddMarkupContent(26, "\r\n            ");
                         buttons.OpenElement(27, "button");
                         buttons.AddAttribute(28, "class", "btn btn-primary");
-                        buttons.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(GetXML)));
+                        buttons.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GetXML));
                         buttons.AddAttribute(30, "disabled", ViewXML);
                         buttons.AddContent(31, "View XML");
                         buttons.CloseElement();
                         buttons.AddMarkupContent(32, "\r\n            ");
                         buttons.OpenElement(33, "button");
                         buttons.AddAttribute(34, "class", "btn btn-primary");
-                        buttons.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(GetCode)));
+                        buttons.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, GetCode));
                         buttons.AddAttribute(36, "disabled", ViewCode);
                         buttons.AddContent(37, "View C# Code");
                         buttons.CloseElement();
@@ -145,7 +145,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     content.OpenElement(63, "button");
                     content.AddAttribute(64, "type", "button");
                     content.AddAttribute(65, "class", "close");
-                    content.AddAttribute(66, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(ClosePopup)));
+                    content.AddAttribute(66, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClosePopup));
                     content.AddMarkupContent(67, "<span aria-hidden=\"true\">X</span>");
                     content.CloseElement();
                     content.CloseElement();
@@ -180,7 +180,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     content.OpenElement(87, "button");
                     content.AddAttribute(88, "type", "button");
                     content.AddAttribute(89, "class", "close");
-                    content.AddAttribute(90, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(ClosePopup)));
+                    content.AddAttribute(90, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClosePopup));
                     content.AddMarkupContent(91, "<span aria-hidden=\"true\">X</span>");
                     content.CloseElement();
                     content.CloseElement();

@@ -50,7 +50,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)BookmarksIcon);
+                                link.AddAttribute(16, "IconName", BookmarksIcon);
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, "\r\n                    Bookmarks\r\n                ");
                             }));

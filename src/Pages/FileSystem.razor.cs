@@ -77,7 +77,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             barItem.AddAttribute(14, "ChildContent", (RenderFragment)(barLink =>
                             {
                                 barLink.OpenComponent<BarIcon>(15);
-                                barLink.AddAttribute(16, "IconName", (object)IconName.Folder);
+                                barLink.AddAttribute(16, "IconName", IconName.Folder);
                                 barLink.CloseComponent();
                                 barLink.AddMarkupContent(17, "\r\n                    FileSystem\r\n                ");
                             }));
@@ -96,7 +96,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             builder.AddMarkupContent(20, "\r\n\r\n");
 
             builder.OpenComponent<LayoutContent>(21);
-            builder.AddAttribute(22, "Padding", (IFluentSpacing)Padding.Is4.OnX.Is1.OnY);
+            builder.AddAttribute(22, "Padding", Padding.Is4.OnX.Is1.OnY);
             builder.AddAttribute(23, "ChildContent", (RenderFragment)(content =>
             {
                 // The trail appears only for a subfolder; the bare "/FileSystem" route leaves Path
@@ -140,7 +140,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             {
                                 // Only the last segment's path loses its trailing slash, so the
                                 // final link matches the current route.
-                                tempPath = tempPath.TrimEnd(char.Parse("/"));
+                                tempPath = tempPath.TrimEnd('/');
                             }
 
                             var segmentName = splittedPath[i];

@@ -72,7 +72,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
         private void RenderBrandLinkContent(RenderTreeBuilder builder)
         {
             builder.OpenComponent<BarIcon>(15);
-            builder.AddAttribute(16, "IconName", (object)HeaderIcon);
+            builder.AddAttribute(16, "IconName", HeaderIcon);
             builder.CloseComponent();
             builder.AddMarkupContent(17, "\r\n                    GitHub\r\n                ");
         }

@@ -109,7 +109,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)"fab fa-buffer");
+                                link.AddAttribute(16, "IconName", "fab fa-buffer");
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, " Module Browser");
                             }));

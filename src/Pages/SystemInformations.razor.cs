@@ -49,7 +49,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)IconName.Info);
+                                link.AddAttribute(16, "IconName", IconName.Info);
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, "\r\n                    System Informations\r\n                ");
                             }));

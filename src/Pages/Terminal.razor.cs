@@ -73,7 +73,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)"fa-terminal");
+                                link.AddAttribute(16, "IconName", "fa-terminal");
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, " Terminal\r\n                ");
                             }));
@@ -92,15 +92,15 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             builder.AddMarkupContent(20, "\r\n\r\n");
 
             builder.OpenComponent<LayoutContent>(21);
-            builder.AddAttribute(22, "Padding", (object)Padding.Is0);
+            builder.AddAttribute(22, "Padding", Padding.Is0);
             builder.AddAttribute(23, "ChildContent", (RenderFragment)(content =>
             {
                 content.AddMarkupContent(24, "<style>\r\n        #PSTerminal {\r\n            flex: 1;\r\n            height: 100%;\r\n            background: #000;\r\n        }\r\n\r\n        div.terminal.xterm {\r\n            padding: 10px;\r\n        }\r\n    </style>\r\n    ");
                 content.OpenComponent<Xterm>(25);
                 content.AddAttribute(26, "XtermId", "PSTerminal");
-                content.AddAttribute(27, "Options", (object)_options);
+                content.AddAttribute(27, "Options", _options);
                 content.AddAttribute(28, "OnKey", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyPressAsync));
-                content.AddAttribute(29, "OnLineFeed", EventCallback.Factory.Create(this, new Func<System.Threading.Tasks.Task>(OnLineFeed)));
+                content.AddAttribute(29, "OnLineFeed", EventCallback.Factory.Create(this, OnLineFeed));
                 // The version shown is taken from the loaded automation assembly, trimmed to three
                 // parts, for example 7.1.0.
                 content.AddAttribute(30, "WelcomeMessage", "PowerShell " + typeof(PSVersionInfo).Assembly.GetName().Version.ToString(3) + "\nCopyright (c) Example Vendor. All rights reserved.");
@@ -137,7 +137,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                                 item.AddAttribute(50, "ChildContent", (RenderFragment)(button =>
                                 {
                                     button.OpenComponent<Icon>(51);
-                                    button.AddAttribute(52, "Name", (object)"fa-clipboard");
+                                    button.AddAttribute(52, "Name", "fa-clipboard");
                                     button.CloseComponent();
                                     button.AddMarkupContent(53, " Copy Clipboard\r\n                    ");
                                 }));
@@ -153,7 +153,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                                 item.AddAttribute(59, "ChildContent", (RenderFragment)(button =>
                                 {
                                     button.OpenComponent<Icon>(60);
-                                    button.AddAttribute(61, "Name", (object)"fa-clipboard");
+                                    button.AddAttribute(61, "Name", "fa-clipboard");
                                     button.CloseComponent();
                                     button.AddMarkupContent(62, " Clear\r\n                    ");
                                 }));

@@ -39,7 +39,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)IconName.Dashboard);
+                                link.AddAttribute(16, "IconName", IconName.Dashboard);
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, "\r\n                    Test\r\n                ");
                             }));
@@ -58,7 +58,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             builder.AddMarkupContent(20, "\r\n\r\n");
 
             builder.OpenComponent<LayoutContent>(21);
-            builder.AddAttribute(22, "Padding", (object)Padding.Is4.OnX);
+            builder.AddAttribute(22, "Padding", Padding.Is4.OnX);
             builder.AddAttribute(23, "ChildContent", (RenderFragment)(content =>
             {
                 content.OpenElement(24, "div");

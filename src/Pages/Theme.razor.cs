@@ -38,7 +38,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                             item.AddAttribute(14, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(15);
-                                link.AddAttribute(16, "IconName", (object)IconName.Desktop);
+                                link.AddAttribute(16, "IconName", IconName.Desktop);
                                 link.CloseComponent();
                                 link.AddMarkupContent(17, "\r\n                    Theme\r\n                ");
                             }));

@@ -87,7 +87,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                         itemBuilder.AddAttribute(14, "ChildContent", (RenderFragment)(linkBuilder =>
                         {
                             linkBuilder.OpenComponent<BarIcon>(15);
-                            linkBuilder.AddAttribute(16, "IconName", (object)IconName.Code);
+                            linkBuilder.AddAttribute(16, "IconName", IconName.Code);
                             linkBuilder.CloseComponent();
                             linkBuilder.AddMarkupContent(17, "\r\n                    Worker\r\n                ");
                         }));

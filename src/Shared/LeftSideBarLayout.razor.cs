@@ -48,8 +48,8 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Shared
                         {
                             link.OpenComponent<BarIcon>(19);
                             // The icon is a RenderFragment drawing the logo image rather than an
-                            // icon-font name, which is why it is passed as object.
-                            link.AddAttribute(20, "IconName", (object)this.customIcon);
+                            // icon-font name.
+                            link.AddAttribute(20, "IconName", this.customIcon);
                             link.AddAttribute(21, "Style", "margin: 3px;");
                             link.CloseComponent();
                             link.AddMarkupContent(22, " PowerShell\r\n        ");
@@ -77,7 +77,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Shared
                             item.AddAttribute(33, "ChildContent", (RenderFragment)(link =>
                             {
                                 link.OpenComponent<BarIcon>(34);
-                                link.AddAttribute(35, "IconName", (object)"fa-arrows-alt-h");
+                                link.AddAttribute(35, "IconName", "fa-arrows-alt-h");
                                 link.CloseComponent();
                                 link.AddContent(36, " Toogle SideBar");
                             }));
@@ -111,7 +111,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Shared
                                 dropdown.AddAttribute(106, "ChildContent", (RenderFragment)(toggle =>
                                 {
                                     toggle.OpenComponent<BarIcon>(107);
-                                    toggle.AddAttribute(108, "IconName", (object)"fa-vial");
+                                    toggle.AddAttribute(108, "IconName", "fa-vial");
                                     toggle.CloseComponent();
                                     toggle.AddContent(109, " Experimental");
                                 }));
