@@ -252,8 +252,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             // when the JS call returns.
             ViewXML = true;
             ViewCode = false;
-            var xml = await GetXML(jsRuntime);
-            XMLText = xml;
+            XMLText = await GetXML(jsRuntime);
         }
         private async Task GetCode()
         {
@@ -262,21 +261,17 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
             // Cleared first so that a failure further down shows an empty dialog and not the
             // previous code.
             CodeText = "";
-            string code;
-            Script<object> script;
-            var xml = await GetXML(jsRuntime);
-            XMLText = xml;
+            XMLText = await GetXML(jsRuntime);
             var parser = new Parser().AddStandardBlocks();
             var block = parser.Parse(XMLText);
             // IronBlock turns the block tree into a Roslyn syntax tree. NormalizeWhitespace with
             // four spaces formats it for display.
             var syntaxTree = block.Generate();
-            var sourceCode = syntaxTree.NormalizeWhitespace("    ").ToFullString();
-            code = sourceCode;
+            var code = syntaxTree.NormalizeWhitespace("    ").ToFullString();
             // The generated text is wrapped in a script that has the page's imports and
             // references. script.Code returns the same source text, and the script is never
             // compiled here.
-            script = await GenerateScript(code);
+            var script = await GenerateScript(code);
             CodeText = script.Code;
         }
         // Run the code of the Blockly diagram and output the results

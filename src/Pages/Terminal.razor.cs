@@ -196,7 +196,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     // Completes against the whole buffer with the cursor at its end. Nothing is
                     // done unless there is exactly one match; zero or several matches leave the
                     // line unchanged.
-                    CommandCompletion tabResults = CommandCompletion.CompleteInput($"{ _currentLine}", _currentLine.Length, null);
+                    CommandCompletion tabResults = CommandCompletion.CompleteInput(_currentLine.ToString(), _currentLine.Length, null);
                     if(tabResults.CompletionMatches.Count == 1)
                     {
                         // Strips the already typed text from the completion so only the new part
@@ -263,8 +263,6 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     }
                     break;
             }
-
-            await System.Threading.Tasks.Task.CompletedTask;
         }
 
         /// <summary>

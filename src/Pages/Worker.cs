@@ -256,8 +256,7 @@ namespace Microsoft.PowerShell.Blazor.Wasm.Demo.Pages
                     // Loading each reference is required to inspect its own references; a
                     // reference that cannot be loaded throws and aborts the whole run into the
                     // catch block.
-                    var _ = System.Reflection.Assembly.Load(referencedAssembly);
-                    UpdateDependencyTree(_);
+                    UpdateDependencyTree(System.Reflection.Assembly.Load(referencedAssembly));
                 }
             }
         }
