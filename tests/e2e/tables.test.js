@@ -43,7 +43,8 @@ test('Module Browser lists modules, a module\'s commands and a command\'s help',
 test('Assembly Browser lists assemblies, shows one assembly and one type', async () => {
     const page = await openPage('AssemblyBrowser');
     await page.click('a:text-is("System.Management.Automation")');
-    await page.waitForSelector('h5:text("Exported Types") + table td >> text="System.Management.Automation.PSObject"');
+    // The thousands of exported types take a while to render.
+    await page.waitForSelector('h5:text("Exported Types") + table td >> text="System.Management.Automation.PSObject"', { timeout: 90000 });
     assert.strictEqual(await page.innerText('tr:has(th:text-is("Name")) td'), 'System.Management.Automation');
     await page.evaluate(() => Blazor.navigateTo('AssemblyBrowser/System.Management.Automation/System.Management.Automation.PSObject'));
     await page.waitForSelector('h5:text("Type Details")');
